@@ -15,7 +15,6 @@ using SkiaSharp.Views.Forms;
 
 namespace CALBEVIO.UI.Pages
 {
-	[XamlFilePath("UI/Pages/ScannerPage.xaml")]
 	public partial class ScannerPage : MenuContainerPage
 	{
 		private ZXing.Net.Mobile.Forms.ZXingScannerView ZXingScanner;
