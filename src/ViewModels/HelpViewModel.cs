@@ -57,8 +57,8 @@ namespace CALBEVIO.ViewModels
         });
 
         public Command OpenE49Command => new Command(async () => {
-          await Browser.OpenAsync("http://www.developer.example", BrowserLaunchMode.SystemPreferred);
-          Analytics.TrackEvent("OpenE49Command", new Dictionary<string, string> { { "e49Url", "http://www.developer.example" } });
+          await Browser.OpenAsync(Configuration.e49Url, BrowserLaunchMode.SystemPreferred);
+          Analytics.TrackEvent("OpenE49Command", new Dictionary<string, string> { { "e49Url", Configuration.e49Url } });
         });
 
 

@@ -89,7 +89,7 @@ namespace CALBEVIO.ViewModels
 
         bool ValidQRCode(string qrCode)
         {
-            return qrCode == "https://reader.publisher.example/app";
+            return qrCode == Configuration.ValidQRCode;
         }
         bool ValidISBN(string isbn)
         {
@@ -103,9 +103,9 @@ namespace CALBEVIO.ViewModels
         {
             Analytics.TrackEvent("DontHaveBookCommand", new Dictionary<string, string>
             {
-                { "Configuration.GetBookUrl", "https://www.publisher.example/book/9780241385609/" }
+                { "Configuration.GetBookUrl", Configuration.GetBookUrl }
             });
-            await Browser.OpenAsync("https://www.publisher.example/book/9780241385609/", BrowserLaunchMode.SystemPreferred);
+            await Browser.OpenAsync(Configuration.GetBookUrl, BrowserLaunchMode.SystemPreferred);
         
         });
 

@@ -27,7 +27,7 @@ namespace CALBEVIO.ViewModels
             if (helpType == HelpViewModel.HelpType.OurShop)
             {
                 CloseMenu();
-                await Browser.OpenAsync("https://www.publisher.example/search/help%20your%20kids%20with/", BrowserLaunchMode.SystemPreferred);
+                await Browser.OpenAsync(Configuration.DKOurShopUrl, BrowserLaunchMode.SystemPreferred);
             }
             else
             {
@@ -74,7 +74,7 @@ namespace CALBEVIO.ViewModels
                     break;
 
                 case MenuSocialMediaType.YouTube:
-                    await Browser.OpenAsync("https://www.youtube.com/user/ExamplePublisherVideo", BrowserLaunchMode.SystemPreferred);
+                    await Browser.OpenAsync(Configuration.DKYouTubeUrl, BrowserLaunchMode.SystemPreferred);
                     break;
 
                 case MenuSocialMediaType.Pinterest:
