@@ -1,0 +1,121 @@
+using System.Linq;
+using CALBEVIO.UI;
+using CALBEVIO.UI.Custom;
+using CALBEVIO.UI.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xunit;
+
+namespace CALBEVIO.Tests
+{
+    public class PlayerTests : AppTest
+    {
+        const string PlayIcon = "CALBEVIO.UI.Images.play_button.svg";
+        const string PauseIcon = "CALBEVIO.UI.Images.pause_button.svg";
+
+        MediaPlayerPage Open(string track)
+        {
+            Find<Button>(Phone.Page, b => b.Text == track).SendClicked();
+            return (MediaPlayerPage)PopupNavigation.Instance.PopupStack.Single();
+        }
+
+        static string Shown(MediaPlayerPage player, string name)
+        {
+            return name == "Number" ? All(player).OfType<Label>().First().Text : player.FindByName<Label>(name).Text;
+        }
+
+        void Press(MediaPlayerPage player, string button)
+        {
+            Tap(player.FindByName<SVGButton>(button));
+            Phone.Pump(400);
+        }
+
+        [Fact]
+        public void TracksPageShowsNinetySevenNumberedButtonsInTheirBandColours()
+        {
+            UnlockByTyping();
+            var buttons = All(Phone.Page).OfType<Button>().ToList();
+            Assert.Equal(Enumerable.Range(1, 97).Select(n => n.ToString()), buttons.Select(b => b.Text));
+
+            var bandEdges = new[]
+            {
+                (1, ColourPalette.ButtonDarkPink), (3, ColourPalette.ButtonDarkPink), (4, ColourPalette.ButtonGreen),
+                (8, ColourPalette.ButtonGreen), (9, ColourPalette.ButtonPink), (29, ColourPalette.ButtonPink),
+                (30, ColourPalette.ButtonLightGreen), (42, ColourPalette.ButtonLightGreen), (43, ColourPalette.ButtonLightBlue),
+                (64, ColourPalette.ButtonLightBlue), (65, ColourPalette.ButtonYellow), (73, ColourPalette.ButtonYellow),
+                (74, ColourPalette.ButtonPurple), (94, ColourPalette.ButtonPurple), (95, ColourPalette.ButtonOrange),
+                (97, ColourPalette.ButtonOrange),
+            };
+            foreach (var (track, colour) in bandEdges)
+            {
+                Assert.Equal(colour, buttons[track - 1].BorderColor);
+            }
+        }
+
+        [Fact]
+        public void PlayerShowsTheTrackAndStepsToItsNeighboursWithinOneTo97()
+        {
+            UnlockByTyping();
+            var player = Open("1");
+            Assert.Equal(("1", "00:03"), (Shown(player, "Number"), Shown(player, "Duration")));
+            Press(player, "SkipBackButton");
+            Assert.Equal("1", Shown(player, "Number"));
+            Press(player, "SkipForwardButton");
+            Assert.Equal(("2", "00:04"), (Shown(player, "Number"), Shown(player, "Duration")));
+            Press(player, "CloseButton");
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+
+            player = Open("97");
+            Press(player, "SkipForwardButton");
+            Assert.Equal("97", Shown(player, "Number"));
+            Press(player, "SkipBackButton");
+            Assert.Equal(("96", "00:02"), (Shown(player, "Number"), Shown(player, "Duration")));
+        }
+
+        [Fact]
+        public void PlayerPlaysPausesSeeksPlaysToTheEndAndCloses()
+        {
+            UnlockByTyping();
+            var player = Open("4");
+            var playPause = player.FindByName<SVGButton>("PlayPauseButton");
+            var slider = player.FindByName<Slider>("Slider");
+
+            Press(player, "PlayPauseButton");
+            Assert.Equal(PauseIcon, playPause.ImageResource);
+            Assert.True(Phone.WaitUntil(() => Shown(player, "Elapsed") == "00:01"));
+            Press(player, "PlayPauseButton");
+            Assert.Equal(PlayIcon, playPause.ImageResource);
+            var pausedAt = slider.Value;
+            Phone.Pump(300);
+            Assert.Equal(pausedAt, slider.Value);
+
+            Press(player, "PlayPauseButton");
+            ((ISliderController)slider).SendDragStarted();
+            Assert.Equal(PlayIcon, playPause.ImageResource);
+            slider.Value = 150;
+            ((ISliderController)slider).SendDragCompleted();
+            Assert.Equal(PauseIcon, playPause.ImageResource);
+            Assert.True(Phone.WaitUntil(() => slider.Value > 150));
+            Assert.True(Phone.WaitUntil(() => playPause.ImageResource == PlayIcon, 1500));
+
+            Press(player, "PlayPauseButton");
+            Press(player, "CloseButton");
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            var closedAt = slider.Value;
+            Phone.Pump(300);
+            Assert.Equal(closedAt, slider.Value);
+        }
+
+        [Fact]
+        public void ElapsedTimeRoundsToTheNearestSecond()
+        {
+            UnlockByTyping();
+            var slider = Open("1").FindByName<Slider>("Slider");
+            var player = (MediaPlayerPage)PopupNavigation.Instance.PopupStack.Single();
+            slider.Value = 149;
+            Assert.Equal("00:01", Shown(player, "Elapsed"));
+            slider.Value = 150;
+            Assert.Equal("00:02", Shown(player, "Elapsed"));
+        }
+    }
+}
