@@ -24,10 +24,21 @@ namespace CALBEVIO.Tests
             return name == "Number" ? All(player).OfType<Label>().First().Text : player.FindByName<Label>(name).Text;
         }
 
-        void Press(MediaPlayerPage player, string button)
+        /// <summary>
+        /// Taps a button, whose command runs once its animation ends, and waits for the change
+        /// expected; with none expected, for longer than the animation.
+        /// </summary>
+        void Press(MediaPlayerPage player, string button, System.Func<bool> until = null)
         {
             Tap(player.FindByName<SVGButton>(button));
-            Phone.Pump(400);
+            if (until == null)
+            {
+                Phone.Pump(400);
+            }
+            else
+            {
+                Assert.True(Phone.WaitUntil(until));
+            }
         }
 
         [Fact]
@@ -60,16 +71,15 @@ namespace CALBEVIO.Tests
             Assert.Equal(("1", "00:03"), (Shown(player, "Number"), Shown(player, "Duration")));
             Press(player, "SkipBackButton");
             Assert.Equal("1", Shown(player, "Number"));
-            Press(player, "SkipForwardButton");
-            Assert.Equal(("2", "00:04"), (Shown(player, "Number"), Shown(player, "Duration")));
-            Press(player, "CloseButton");
-            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Press(player, "SkipForwardButton", () => Shown(player, "Number") == "2");
+            Assert.Equal("00:04", Shown(player, "Duration"));
+            Press(player, "CloseButton", () => PopupNavigation.Instance.PopupStack.Count == 0);
 
             player = Open("97");
             Press(player, "SkipForwardButton");
             Assert.Equal("97", Shown(player, "Number"));
-            Press(player, "SkipBackButton");
-            Assert.Equal(("96", "00:02"), (Shown(player, "Number"), Shown(player, "Duration")));
+            Press(player, "SkipBackButton", () => Shown(player, "Number") == "96");
+            Assert.Equal("00:02", Shown(player, "Duration"));
         }
 
         [Fact]
@@ -80,16 +90,15 @@ namespace CALBEVIO.Tests
             var playPause = player.FindByName<SVGButton>("PlayPauseButton");
             var slider = player.FindByName<Slider>("Slider");
 
-            Press(player, "PlayPauseButton");
-            Assert.Equal(PauseIcon, playPause.ImageResource);
+            Press(player, "PlayPauseButton", () => playPause.ImageResource == PauseIcon);
             Assert.True(Phone.WaitUntil(() => Shown(player, "Elapsed") == "00:01"));
-            Press(player, "PlayPauseButton");
-            Assert.Equal(PlayIcon, playPause.ImageResource);
+            Press(player, "PlayPauseButton", () => playPause.ImageResource == PlayIcon);
+            Phone.Pump(50);
             var pausedAt = slider.Value;
             Phone.Pump(300);
             Assert.Equal(pausedAt, slider.Value);
 
-            Press(player, "PlayPauseButton");
+            Press(player, "PlayPauseButton", () => playPause.ImageResource == PauseIcon);
             ((ISliderController)slider).SendDragStarted();
             Assert.Equal(PlayIcon, playPause.ImageResource);
             slider.Value = 150;
@@ -98,9 +107,9 @@ namespace CALBEVIO.Tests
             Assert.True(Phone.WaitUntil(() => slider.Value > 150));
             Assert.True(Phone.WaitUntil(() => playPause.ImageResource == PlayIcon, 1500));
 
-            Press(player, "PlayPauseButton");
-            Press(player, "CloseButton");
-            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Press(player, "PlayPauseButton", () => playPause.ImageResource == PauseIcon);
+            Press(player, "CloseButton", () => PopupNavigation.Instance.PopupStack.Count == 0);
+            Phone.Pump(50);
             var closedAt = slider.Value;
             Phone.Pump(300);
             Assert.Equal(closedAt, slider.Value);
