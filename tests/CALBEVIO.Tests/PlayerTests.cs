@@ -119,8 +119,8 @@ namespace CALBEVIO.Tests
         public void ElapsedTimeRoundsToTheNearestSecond()
         {
             UnlockByTyping();
-            var slider = Open("1").FindByName<Slider>("Slider");
-            var player = (MediaPlayerPage)PopupNavigation.Instance.PopupStack.Single();
+            var player = Open("1");
+            var slider = player.FindByName<Slider>("Slider");
             slider.Value = 149;
             Assert.Equal("00:01", Shown(player, "Elapsed"));
             slider.Value = 150;

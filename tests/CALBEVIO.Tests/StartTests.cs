@@ -4,7 +4,6 @@ using CALBEVIO.UI.Pages;
 using CALBEVIO.ViewModels;
 using Rg.Plugins.Popup.Services;
 using SkiaSharp.Views.Forms;
-using SlideOverKit;
 using Xamarin.Forms;
 using Xunit;
 
