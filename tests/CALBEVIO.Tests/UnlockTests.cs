@@ -84,8 +84,12 @@ namespace CALBEVIO.Tests
         [Fact]
         public void ValidQrCodeUnlocksAndAnotherDoesNot()
         {
-            var scanner = WaitForScanner();
-            Assert.True(scanner.IsScanning);
+            WaitForScanner();
+            // Leaving the page and coming back leaves one camera view, the new one, scanning.
+            Phone.Page.SendDisappearing();
+            Phone.Page.SendAppearing();
+            Assert.True(Phone.WaitUntil(() => WaitForScanner().IsScanning));
+            var scanner = Assert.Single(All(Phone.Page).OfType<ZXingScannerView>());
             Assert.Equal(new[] { BarcodeFormat.QR_CODE }, scanner.Options.PossibleFormats);
 
             scanner.ProcessFrame(QrPicture("https://www.example.com/other"));

@@ -100,6 +100,11 @@ namespace CALBEVIO.UI.Pages
 					zxingScanner.SetBinding(ZXing.Net.Mobile.Forms.ZXingScannerView.ResultProperty, new Binding("Result", BindingMode.TwoWay, null, null, null, null));
 					zxingScanner.SetBinding(ZXing.Net.Mobile.Forms.ZXingScannerView.ScanResultCommandProperty, new Binding("QRScanResultCommand", BindingMode.Default, null, null, null, null));
 
+					// A page that appears again replaces its earlier camera view.
+					if (ZXingScanner != null)
+					{
+						mainGrid.Children.Remove(ZXingScanner);
+					}
 					ZXingScanner = zxingScanner;
 					// Index 0 places the camera view beneath the overlay, headers, spinner, footer
 					// and menu button, which are drawn later in the grid.
