@@ -55,6 +55,15 @@ namespace CALBEVIO.Tests
         [Fact]
         public void MenuOpensFromBothPagesAndAnItemClosesIt()
         {
+            // A second tap while the button is still shrunk leaves it at its own scale afterwards.
+            var button = Phone.Page.FindByName<SVGButton>("MenuButton");
+            Tap(button);
+            Phone.Pump(100);
+            Tap(button);
+            Phone.Pump(500);
+            Assert.Equal(0.7, button.Scale, 3);
+            Choose((SlideMenuPage)((MenuContainerPage)Phone.Page).SlideMenu, SlideMenuViewModel.MenuSocialMediaType.Pinterest, icon: true);
+
             Choose(OpenMenu(), SlideMenuViewModel.MenuSocialMediaType.Facebook, icon: true);
             UnlockByTyping();
             Choose(OpenMenu(), SlideMenuViewModel.MenuSocialMediaType.Twitter, icon: true);

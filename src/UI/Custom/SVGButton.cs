@@ -12,6 +12,10 @@ namespace CALBEVIO.UI.Custom
 		#region Constants
 		private const double ScaleReductionValue = 0.2;
 		#endregion
+		#region Private fields
+
+		double? _originalScale;
+		#endregion
 		#region Public properties
 
 		public ICommand Command
@@ -32,8 +36,9 @@ namespace CALBEVIO.UI.Custom
 			{
 				return new Command(async () =>
 				{
-					// Captured before shrinking so the rebound restores the exact earlier scale.
-					var originalScale = Scale;
+					// Captured at the first tap, before any shrinking, so the rebound restores the
+					// button's own scale even when a tap comes during the animation.
+					var originalScale = _originalScale ?? (_originalScale = Scale).Value;
 
 					AnchorX = 0.48;
 					AnchorY = 0.48;
