@@ -62,12 +62,12 @@ namespace CALBEVIO.UI.Custom
 			{
 				svg.Load(stream);
 				// The bitmap takes the SVG's own canvas size, truncated to whole pixels.
-				var bitmap = new SKBitmap((int)svg.CanvasSize.Width, (int)svg.CanvasSize.Height, false);
-
+				using (var bitmap = new SKBitmap((int)svg.CanvasSize.Width, (int)svg.CanvasSize.Height, false))
 				using (var renderCanvas = new SKCanvas(bitmap))
 				{
 					renderCanvas.Clear();
 					renderCanvas.DrawPicture(svg.Picture);
+					svg.Picture.Dispose();
 
 					// The 200-pixel border is drawn unscaled and only the centre stretches. The
 					// SVG canvas must exceed 400 pixels each way for the centre to be non-empty.

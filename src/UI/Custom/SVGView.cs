@@ -90,6 +90,7 @@ namespace CALBEVIO.UI.Custom
 					paint.ImageFilter = SKImageFilter.CreateDropShadow(shadow[0], shadow[1], shadow[2], shadow[3], DropShadowColour.ToSKColor());
 				}
 				canvas.DrawPicture(svg.Picture, paint);
+				svg.Picture.Dispose();
 			}
 		}
 		#endregion
