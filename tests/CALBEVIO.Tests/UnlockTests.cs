@@ -84,7 +84,7 @@ namespace CALBEVIO.Tests
         [Fact]
         public void ValidQrCodeUnlocksAndAnotherDoesNot()
         {
-            WaitForScanner();
+            Assert.True(WaitForScanner().IsScanning);
             // Leaving the page and coming back leaves one camera view, the new one, scanning.
             Phone.Page.SendDisappearing();
             Phone.Page.SendAppearing();
