@@ -255,14 +255,14 @@ namespace CALBEVIO.ViewModels
 
             // Polls every 10 ms until the player stops. Only forward movement is applied, so a
             // stale position cannot pull the slider back.
-            Device.StartTimer(new TimeSpan(0, 0, 0, 0, 10), (Func<bool>)(() =>
+            Device.StartTimer(new TimeSpan(0, 0, 0, 0, 10), () =>
             {
                 if ((_simpleAudioPlayer.CurrentPosition * sliderUnits) > SliderValue)
                 {
                     SliderValue = _simpleAudioPlayer.CurrentPosition * sliderUnits;
                 }
                 return _simpleAudioPlayer.IsPlaying;
-            }));
+            });
         }
 
         void Pause()

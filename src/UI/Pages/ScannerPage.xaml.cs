@@ -35,29 +35,29 @@ namespace CALBEVIO.UI.Pages
 		{
 			base.OnBindingContextChanged();
 
-			(BindingContext as ScannerViewModel).OpenMenu = new Action(() =>
+			(BindingContext as ScannerViewModel).OpenMenu = () =>
 			{
 				ShowMenu();
-			});
+			};
 
-			(BindingContext as ScannerViewModel).StopScanning = new Action(() =>
+			(BindingContext as ScannerViewModel).StopScanning = () =>
 			{
 				// The scanner may not exist yet, or may never exist if permission was refused.
 				if (ZXingScanner != null)
 				{
 					ZXingScanner.IsScanning = false;
 				}
-			});
+			};
 
-			(BindingContext as ScannerViewModel).ShowISBNError = new Action(() =>
+			(BindingContext as ScannerViewModel).ShowISBNError = () =>
 			{
 				DisplayAlert(AppResources.Dialog_Title, AppResources.Scanner_ISBNError, AppResources.Dialog_OK);
-			});
+			};
 
-			(BindingContext as ScannerViewModel).EntryUnfocus = new Action(() =>
+			(BindingContext as ScannerViewModel).EntryUnfocus = () =>
 			{
 				ISBNEntry.Unfocus();
-			});
+			};
 		}
 
 		protected async override void OnAppearing()
@@ -97,8 +97,8 @@ namespace CALBEVIO.UI.Pages
 				if (status == PermissionStatus.Granted)
 				{	
 					var zxingScanner = new ZXing.Net.Mobile.Forms.ZXingScannerView();
-					zxingScanner.SetBinding(ZXing.Net.Mobile.Forms.ZXingScannerView.ResultProperty, new Binding("Result", BindingMode.TwoWay, null, null, null, null));
-					zxingScanner.SetBinding(ZXing.Net.Mobile.Forms.ZXingScannerView.ScanResultCommandProperty, new Binding("QRScanResultCommand", BindingMode.Default, null, null, null, null));
+					zxingScanner.SetBinding(ZXing.Net.Mobile.Forms.ZXingScannerView.ResultProperty, new Binding("Result", BindingMode.TwoWay));
+					zxingScanner.SetBinding(ZXing.Net.Mobile.Forms.ZXingScannerView.ScanResultCommandProperty, new Binding("QRScanResultCommand"));
 
 					// A page that appears again replaces its earlier camera view.
 					if (ZXingScanner != null)
@@ -212,7 +212,7 @@ namespace CALBEVIO.UI.Pages
 				StrokeCap = SkiaSharp.SKStrokeCap.Butt,
 			};
 
-			var aspectRatio = (double)info.Height / (double)info.Width;
+			var aspectRatio = (double)info.Height / info.Width;
 
 			float centerX = 0.5f * info.Width;
 			float centerY = 0.5f * info.Height;

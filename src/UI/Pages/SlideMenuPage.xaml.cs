@@ -37,7 +37,7 @@ namespace CALBEVIO.UI.Pages
             BackgroundViewColor = Color.FromHex("#80000000");
 
             TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
-            tapGestureRecognizer.Tapped += new EventHandler(async (s, e) =>
+            tapGestureRecognizer.Tapped += async (s, e) =>
             {
                 // Ticks are 100 ns each, so dividing by TicksPerMillisecond (10,000) gives whole
                 // milliseconds.
@@ -60,7 +60,7 @@ namespace CALBEVIO.UI.Pages
                         await Application.Current.MainPage.DisplayAlert("CALBEVIO", "Reset ISBN check", "Ok");
                     }
                 }
-            });
+            };
             
             FollowUsLabel.GestureRecognizers.Add(tapGestureRecognizer);
         }
@@ -70,10 +70,10 @@ namespace CALBEVIO.UI.Pages
         {
             base.OnBindingContextChanged();
 
-            (BindingContext as SlideMenuViewModel).CloseMenu = new Action(() =>
+            (BindingContext as SlideMenuViewModel).CloseMenu = () =>
             {
                 this.HideWithoutAnimations();
-            });
+            };
         }
     }
 }
