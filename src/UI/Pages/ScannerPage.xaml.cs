@@ -11,13 +11,15 @@ using ZXing;
 using Plugin.Permissions.Abstractions;
 using Plugin.Permissions;
 using Xamarin.Essentials;
+using SkiaSharp;
 using SkiaSharp.Views.Forms;
+using ZXing.Net.Mobile.Forms;
 
 namespace CALBEVIO.UI.Pages
 {
 	public partial class ScannerPage : MenuContainerPage
 	{
-		private ZXing.Net.Mobile.Forms.ZXingScannerView ZXingScanner;
+		private ZXingScannerView ZXingScanner;
 
 		public ScannerPage()
 		{
@@ -96,9 +98,9 @@ namespace CALBEVIO.UI.Pages
 
 				if (status == PermissionStatus.Granted)
 				{	
-					var zxingScanner = new ZXing.Net.Mobile.Forms.ZXingScannerView();
-					zxingScanner.SetBinding(ZXing.Net.Mobile.Forms.ZXingScannerView.ResultProperty, new Binding("Result", BindingMode.TwoWay));
-					zxingScanner.SetBinding(ZXing.Net.Mobile.Forms.ZXingScannerView.ScanResultCommandProperty, new Binding("QRScanResultCommand"));
+					var zxingScanner = new ZXingScannerView();
+					zxingScanner.SetBinding(ZXingScannerView.ResultProperty, new Binding("Result", BindingMode.TwoWay));
+					zxingScanner.SetBinding(ZXingScannerView.ScanResultCommandProperty, new Binding("QRScanResultCommand"));
 
 					// A page that appears again replaces its earlier camera view.
 					if (ZXingScanner != null)
@@ -196,20 +198,20 @@ namespace CALBEVIO.UI.Pages
 			return selectedRes;
 		}
 
-		private void OnCanvasViewPaintSurface(object sender, SkiaSharp.Views.Forms.SKPaintSurfaceEventArgs args)
+		private void OnCanvasViewPaintSurface(object sender, SKPaintSurfaceEventArgs args)
 		{
-			SkiaSharp.SKImageInfo info = args.Info;
-			SkiaSharp.SKSurface surface = args.Surface;
-			SkiaSharp.SKCanvas canvas = surface.Canvas;
+			SKImageInfo info = args.Info;
+			SKSurface surface = args.Surface;
+			SKCanvas canvas = surface.Canvas;
 
 			canvas.Clear();
 
-			SkiaSharp.SKPaint borderPaint = new SkiaSharp.SKPaint
+			SKPaint borderPaint = new SKPaint
 			{
-				Style = SkiaSharp.SKPaintStyle.Stroke,
+				Style = SKPaintStyle.Stroke,
 				Color = ColourPalette.ScannerOverlay.ToSKColor(),
 				StrokeWidth = 10,
-				StrokeCap = SkiaSharp.SKStrokeCap.Butt,
+				StrokeCap = SKStrokeCap.Butt,
 			};
 
 			var aspectRatio = (double)info.Height / info.Width;
@@ -225,18 +227,18 @@ namespace CALBEVIO.UI.Pages
 			double heightBorder = centerY - (widthScale * centerY) / aspectRatio;
 			double heightBorderEnd = centerY + (widthScale * centerY) / aspectRatio;
 
-			var path = new SkiaSharp.SKPath();
+			var path = new SKPath();
 			path.MoveTo(widthBorder - 50, 0.5f * info.Height);
 			path.LineTo(0.5f * info.Width, (float)heightBorder - 50);
 			path.LineTo(widthBorderEnd + 50, 0.5f * info.Height);
 			path.LineTo(0.5f * info.Width, (float)heightBorderEnd + 50);
 			path.LineTo(widthBorder - 50, 0.5f * info.Height);
 
-			var rect = new SkiaSharp.SKRect(widthBorder, (float)heightBorder, widthBorderEnd, (float)heightBorderEnd);
+			var rect = new SKRect(widthBorder, (float)heightBorder, widthBorderEnd, (float)heightBorderEnd);
 
 			// The diamond reaches 50 px beyond the square on each axis. Clipping it out leaves
 			// only the rounded corners of the square visible, drawn as corner brackets.
-			canvas.ClipPath(path, SkiaSharp.SKClipOperation.Difference);
+			canvas.ClipPath(path, SKClipOperation.Difference);
 			canvas.DrawRoundRect(rect, 10, 10, borderPaint);
 		}
 	}
