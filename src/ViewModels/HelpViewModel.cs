@@ -43,10 +43,10 @@ namespace CALBEVIO.ViewModels
         /// Each get builds a new Command, so bindings receive a fresh instance on every read.
         /// </summary>
         public ICommand OpenLinkCommand => new Command(async () => {
-             await Browser.OpenAsync("https://www.publisher.example", BrowserLaunchMode.SystemPreferred);
+             await Browser.OpenAsync(Configuration.DKUrl, BrowserLaunchMode.SystemPreferred);
              // Tracked only after the browser call returns; if opening throws, no event is
              // recorded.
-             Analytics.TrackEvent("OpenLinkCommand", new Dictionary<string, string> { { "DKUrl" , "https://www.publisher.example" } });
+             Analytics.TrackEvent("OpenLinkCommand", new Dictionary<string, string> { { "DKUrl" , Configuration.DKUrl } });
         });
 
         /// <summary>

@@ -62,15 +62,15 @@ namespace CALBEVIO.ViewModels
             switch (socialMediaType)
             {
                 case MenuSocialMediaType.Facebook:
-                    await Browser.OpenAsync("https://www.facebook.com/examplepublisher/", BrowserLaunchMode.SystemPreferred);
+                    await Browser.OpenAsync(Configuration.DKFacebookUrl, BrowserLaunchMode.SystemPreferred);
                     break;
 
                 case MenuSocialMediaType.Twitter:
-                    await Browser.OpenAsync("https://twitter.com/ExamplePublisher", BrowserLaunchMode.SystemPreferred);
+                    await Browser.OpenAsync(Configuration.DKTwitterUrl, BrowserLaunchMode.SystemPreferred);
                     break;
 
                 case MenuSocialMediaType.Instagram:
-                    await Browser.OpenAsync("https://www.instagram.com/examplepublisher/", BrowserLaunchMode.SystemPreferred);
+                    await Browser.OpenAsync(Configuration.DKInstagramUrl, BrowserLaunchMode.SystemPreferred);
                     break;
 
                 case MenuSocialMediaType.YouTube:
@@ -78,7 +78,7 @@ namespace CALBEVIO.ViewModels
                     break;
 
                 case MenuSocialMediaType.Pinterest:
-                    await Browser.OpenAsync("https://www.pinterest.co.uk/examplepublisher/", BrowserLaunchMode.SystemPreferred);
+                    await Browser.OpenAsync(Configuration.DKPinterestUrl, BrowserLaunchMode.SystemPreferred);
                     break;
             }
         });
